@@ -62,16 +62,16 @@ namespace BelvoLin.Tests
             }
         }
 
-        static object Login(string user, string password)
+        static object Login(string user)
         {
-            return new { CompanyID = "C1", UserCode = user, Password = password, Type = 1 };
+            return new { CompanyID = "C1", UserCode = user, Password = "pw", Type = 1 };
         }
 
         [Fact]
         public void Print_request_goes_to_printing_client_and_its_answer_back_to_sender()
         {
             Client printer = new Client(), sender = new Client();
-            printer.Send(Login("job", "pw"));
+            printer.Send(Login("job"));
             Assert.Equal("0", (string)printer.Next()["errorcode"]);
 
             JObject request = JObject.FromObject(new
@@ -108,7 +108,7 @@ namespace BelvoLin.Tests
         {
             // 密码不同的发送端找不到已登录的打印客户端
             Client printer = new Client(), sender = new Client();
-            printer.Send(Login("err", "pw"));
+            printer.Send(Login("err"));
             printer.Next();
             sender.Send(new { CompanyID = "C1", UserCode = "err", Password = "other", Type = 0 });
             JObject answer = sender.Next();
@@ -120,7 +120,7 @@ namespace BelvoLin.Tests
             Client client = new Client();
             client.Send("not json");
             Assert.Equal("1", (string)client.Next()["errorcode"]);
-            client.Send(Login("err2", "pw"));
+            client.Send(Login("err2"));
             Assert.Equal("0", (string)client.Next()["errorcode"]);
         }
     }
