@@ -97,16 +97,19 @@ namespace BelvoLin
 
                             // OpenOrCreate keeps the existing contents, and the seek below moves
                             // to the end, so each message is appended rather than overwriting.
-                            FileStream fs = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.Write);
-                            StreamWriter sw = new StreamWriter(fs);                  //创建写入器
-                            sw.BaseStream.Seek(0, SeekOrigin.End);              //将读写指针放置在文件最后进行日志追加
-                            sw.WriteLine(Msg);
-                            sw.Flush();
-                            // The length is read after Flush, so it includes the message just
-                            // written.
-                            long length = sw.BaseStream.Length;               //通过BaseStream.Length可以获取对应源文件的大小
-                            sw.Close();                                     //关闭写入
-                            fs.Close();
+                            long length;
+                            using (FileStream fs = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.Write))
+                            {
+                                StreamWriter sw = new StreamWriter(fs);                  //创建写入器
+                                sw.BaseStream.Seek(0, SeekOrigin.End);              //将读写指针放置在文件最后进行日志追加
+                                sw.WriteLine(Msg);
+                                sw.Flush();
+                                // The length is read after Flush, so it includes the message just
+                                // written.
+                                length = sw.BaseStream.Length;               //通过BaseStream.Length可以获取对应源文件的大小
+                                sw.Close();                                     //关闭写入
+                                fs.Close();
+                            }
                             // Once the file passes filesize (5 × 1024 × 1024 = 5,242,880 bytes),
                             // it is moved to the archive folder, and the next write starts a fresh
                             // file at Path.
@@ -187,14 +190,18 @@ namespace BelvoLin
                 try
                 {
                     FileInfo info = new FileInfo(item);
-                    // Holds the length of the current file only, not a running total.
-                    filescount = info.Length;
+                    if (info.CreationTime < DateTime.Now.AddDays(-days))
+                    {
+                        info.Delete();
+                        continue;
+                    }
+                    filescount += info.Length;
                     list.Add(info);
 
 
                     if (files.Length < filecount)
                     {
-                        if (filescount / 1024 / 1024 > fileallsize)
+                        if (filescount > fileallsize)
                         {
                             var info2 = list.LastOrDefault();
                             if (info2 != null)
@@ -247,14 +254,15 @@ namespace BelvoLin
         public static void Zero()
         {
             MAX = 0;
-            // Both Dispose and the finalizer log an exit line, so an exit entry can appear from
-            // the finalizer thread as well.
+            // Dispose and the finalizer both log an exit line; Dispose suppresses the finalizer,
+            // so a disposed instance logs it once.
             WriteQueueLog("退出日志记录器！" + DateTime.Now.ToString());
         }
 
         public void Dispose()
         {
             Zero();
+            GC.SuppressFinalize(this);
         }
 
         ~Loger()
