@@ -31,7 +31,7 @@ namespace BelvoLin
                 UserSession session;
                 lock (sessions)
                 {
-                    session = sessions.FirstOrDefault(c => c.reipterStock == this);
+                    session = sessions.FirstOrDefault(c => c.receiverStock == this);
                 }
                 // 打印客户端的返回，转给发送端
                 if (session != null)
@@ -53,20 +53,20 @@ namespace BelvoLin
                 if (request.Type == PrintItemRequest.ItemType.Receip)
                 {
                     // 打印客户端登录
-                    session.reipterStock = this;
+                    session.receiverStock = this;
                     answer(request.CompanyID, request.UserCode, "0", "登录成功");
                 }
                 else
                 {
                     session.sendStock = this;
-                    if (session.reipterStock == null)
+                    if (session.receiverStock == null)
                     {
                         answer(request.CompanyID, request.UserCode, "1", "打印客户端未登录");
                         return;
                     }
                     request.MidDtm = DateTime.Now.ToString();
                     string json = JsonConvert.SerializeObject(request);
-                    session.reipterStock.senddata(json);
+                    session.receiverStock.senddata(json);
                     Loger.WriteLog("转发到打印客户端：" + json);
                 }
             }

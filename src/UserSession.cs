@@ -13,6 +13,6 @@ namespace BelvoLin
         /// </summary>
         public Mystock sendStock { get; set; }
 
-        public Mystock reipterStock { get; set; }
+        public Mystock receiverStock { get; set; }
     }
 }
