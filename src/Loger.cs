@@ -93,7 +93,7 @@ namespace BelvoLin
                     {
                         lock (Msgs)
                         {
-                            AotuoClearLog();
+                            AutoClearLog();
 
                             // OpenOrCreate keeps the existing contents, and the seek below moves
                             // to the end, so each message is appended rather than overwriting.
@@ -238,7 +238,7 @@ namespace BelvoLin
         /// <summary>
         /// 自动清理文件
         /// </summary>
-        private static void AotuoClearLog()
+        private static void AutoClearLog()
         {
             try
             {
