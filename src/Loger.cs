@@ -91,32 +91,29 @@ namespace BelvoLin
                 {
                     lock (Msgs)
                     {
-                        lock (Msgs)
-                        {
-                            AutoClearLog();
+                        AutoClearLog();
 
-                            // OpenOrCreate keeps the existing contents, and the seek below moves
-                            // to the end, so each message is appended rather than overwriting.
-                            long length;
-                            using (FileStream fs = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.Write))
-                            {
-                                StreamWriter sw = new StreamWriter(fs);                  //创建写入器
-                                sw.BaseStream.Seek(0, SeekOrigin.End);              //将读写指针放置在文件最后进行日志追加
-                                sw.WriteLine(Msg);
-                                sw.Flush();
-                                // The length is read after Flush, so it includes the message just
-                                // written.
-                                length = sw.BaseStream.Length;               //通过BaseStream.Length可以获取对应源文件的大小
-                                sw.Close();                                     //关闭写入
-                                fs.Close();
-                            }
-                            // Once the file passes filesize (5 × 1024 × 1024 = 5,242,880 bytes),
-                            // it is moved to the archive folder, and the next write starts a fresh
-                            // file at Path.
-                            if (length > filesize)
-                            {
-                                MoveBCLog(Path);
-                            }
+                        // OpenOrCreate keeps the existing contents, and the seek below moves
+                        // to the end, so each message is appended rather than overwriting.
+                        long length;
+                        using (FileStream fs = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.Write))
+                        {
+                            StreamWriter sw = new StreamWriter(fs);                  //创建写入器
+                            sw.BaseStream.Seek(0, SeekOrigin.End);              //将读写指针放置在文件最后进行日志追加
+                            sw.WriteLine(Msg);
+                            sw.Flush();
+                            // The length is read after Flush, so it includes the message just
+                            // written.
+                            length = sw.BaseStream.Length;               //通过BaseStream.Length可以获取对应源文件的大小
+                            sw.Close();                                     //关闭写入
+                            fs.Close();
+                        }
+                        // Once the file passes filesize (5 × 1024 × 1024 = 5,242,880 bytes),
+                        // it is moved to the archive folder, and the next write starts a fresh
+                        // file at Path.
+                        if (length > filesize)
+                        {
+                            MoveBCLog(Path);
                         }
                     }
 
@@ -139,7 +136,6 @@ namespace BelvoLin
                 string bcPath = System.IO.Path.Combine(path, "BCLogs");
                 foreach (var item in files)
                 {
-                    FileInfo info = new FileInfo(item);
                     string DstPath = System.IO.Path.GetFileNameWithoutExtension(item);
                     path = bcPath;
                     if (!Directory.Exists(path))
@@ -226,8 +222,6 @@ namespace BelvoLin
             {
                 item.Delete();
             }
-            list2 = null;
-            list = null;
         }
 
         public static void WriteQueueLog(string Msg)
